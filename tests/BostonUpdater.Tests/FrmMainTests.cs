@@ -28,5 +28,40 @@ namespace BostonUpdater.Tests
                 Assert.Equal("Ready", frm.StatoLabel.Text);
             }
         }
+
+        [Fact]
+        public void StartUpdate_SenzaFileAvvisa_ConFileScaricaLaFlash()
+        {
+            File.Delete(Aiuto.FileBoston("flash.bin"));
+            using (FrmMain frm = ApriFinestra())
+            {
+                Assert.Equal(1, Aiuto.RispondiMessaggi(frm.BtnStartUpdate.PerformClick));
+                Assert.False(File.Exists(Aiuto.FileBoston("flash.bin")));
+
+                string hex = Aiuto.HexDiProva();
+                Assert.Equal(1, BostonProtocol.ReadHexFile(hex));
+                frm.LblNomeFile.Text = hex;
+                frm.BtnStartUpdate.PerformClick();
+                Assert.False(frm.BtnStartUpdate.Enabled);
+                Assert.True(Aiuto.Attendi(() => frm.BtnStartUpdate.Enabled));
+                Assert.Equal("Ready", frm.StatoLabel.Text);
+                Assert.False(frm.ComPort.IsOpen);
+                Aiuto.FlashUgualeAlBuffer();
+            }
+        }
+
+        [Fact]
+        public void SetSerial_ScriveMatricolaEModello()
+        {
+            using (FrmMain frm = ApriFinestra())
+            {
+                frm.Controls["TxtMatricola"].Text = "123456789";
+                frm.Controls["TxtModello"].Text = "BOSTON-X";
+                Assert.Equal(1, Aiuto.RispondiMessaggi(frm.BtnMatricola.PerformClick));
+                Assert.Equal("123456789 BOSTON-X", File.ReadAllText(Aiuto.FileBoston("serial.txt")));
+                Assert.Equal("BOSTON-X", Properties.Settings.Default.Modello);
+                Assert.False(frm.ComPort.IsOpen);
+            }
+        }
     }
 }
