@@ -275,9 +275,9 @@ namespace BostonUpdater
 
         private bool CheckMatricola()
         {
-            int i;
-            // Any text that int.TryParse accepts passes this check.
-            if (int.TryParse(TxtMatricola.Text, out i) == false)
+            uint i;
+            // Only what Convert.ToUInt32 takes passes this check: SetMatricola sends a uint.
+            if (uint.TryParse(TxtMatricola.Text, out i) == false)
             {
                 MessageBox.Show("Invalid serial number!", "Attention", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;

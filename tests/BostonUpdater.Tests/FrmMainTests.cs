@@ -63,5 +63,24 @@ namespace BostonUpdater.Tests
                 Assert.False(frm.ComPort.IsOpen);
             }
         }
+
+        [Fact]
+        public void SetSerial_RifiutaMatricolaNegativaEModelloVuoto()
+        {
+            File.Delete(Aiuto.FileBoston("serial.txt"));
+            using (FrmMain frm = ApriFinestra())
+            {
+                frm.Controls["TxtMatricola"].Text = "-5";
+                frm.Controls["TxtModello"].Text = "BOSTON-X";
+                Assert.Equal(1, Aiuto.RispondiMessaggi(frm.BtnMatricola.PerformClick));
+
+                frm.Controls["TxtMatricola"].Text = "5";
+                frm.Controls["TxtModello"].Text = "";
+                Assert.Equal(1, Aiuto.RispondiMessaggi(frm.BtnMatricola.PerformClick));
+
+                Assert.False(File.Exists(Aiuto.FileBoston("serial.txt")));
+                Assert.False(frm.ComPort.IsOpen);
+            }
+        }
     }
 }
