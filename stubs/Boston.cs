@@ -8,7 +8,6 @@
 // $BOSTON_DIR/flash.bin and "SERIAL MODEL" to $BOSTON_DIR/serial.txt.
 using System;
 using System.IO;
-using System.Text;
 
 class Boston
 {
