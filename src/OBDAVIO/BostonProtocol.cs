@@ -79,13 +79,13 @@ namespace OBDAVIO
 			{
 				// The loop only ends on an EOF record, a zero-length data record or an error
 				// return.
-				linea=hex.ReadLine();
-				while(linea[linea.Length-1]=='\n' || linea[linea.Length-1]=='\r')
+				linea=hex.ReadLine() ?? "";
+				while(linea.Length>0 && (linea[linea.Length-1]=='\n' || linea[linea.Length-1]=='\r'))
 					linea=linea.Substring(0,linea.Length-1);
 			
 				NLinee++;
 
-				if(linea[0]!=':' || linea.Length<11)
+				if(linea.Length<11 || linea[0]!=':')
 				{
 					MessageBox.Show("Bad file format !","CRITICAL",MessageBoxButtons.OK,MessageBoxIcon.Error);
 					hex.Close();

@@ -62,17 +62,19 @@ namespace BostonUpdater.Tests
         [Fact]
         public void ReadHexFile_ErroriRestituiscono0ConUnMessaggio()
         {
-            string dati = Aiuto.Record(0, 0, 1, 2);
+            string dati = Aiuto.Record(0, 0, 1, 2), fine = Aiuto.Record(1, 0);
             string[][] errati =
             {
-                new[] { dati.Substring(0, dati.Length - 2) + "00" },                    // bad checksum
-                new[] { dati.Substring(1) },                                             // no ':'
-                new[] { Aiuto.Record(2, 0, 0x3F, 0xFF), Aiuto.Record(0, 0x20, 1) },      // past the buffer
-                new[] { Aiuto.Record(4, 0, 0x00, 0x01) },                                // extended linear address
+                new[] { dati.Substring(0, dati.Length - 2) + "00", fine },              // bad checksum
+                new[] { dati.Substring(1), fine },                                       // no ':'
+                new[] { Aiuto.Record(2, 0, 0x3F, 0xFF), Aiuto.Record(0, 0x20, 1), fine }, // past the buffer
+                new[] { Aiuto.Record(4, 0, 0x00, 0x01), fine },                          // extended linear address
+                new[] { dati },                                                          // no EOF record
+                new[] { "", dati, fine },                                                // an empty line
             };
             foreach (string[] righe in errati)
             {
-                string hex = Aiuto.ScriviHex(righe.Concat(new[] { Aiuto.Record(1, 0) }).ToArray());
+                string hex = Aiuto.ScriviHex(righe);
                 int r = -1;
                 Assert.Equal(1, Aiuto.RispondiMessaggi(() => r = BostonProtocol.ReadHexFile(hex)));
                 Assert.Equal(0, r);
