@@ -41,10 +41,12 @@ namespace BostonUpdater
         {
             if (ApriFile.ShowDialog() != DialogResult.OK)
                 return;
-            // The file name is shown only when loading returns 1, so an empty label means no file
-            // has been loaded.
+            // The file name is shown only when loading returns 1, and a failed load clears it, so
+            // an empty label means no file has been loaded.
             if (BostonProtocol.ReadHexFile(ApriFile.FileName) == 1)
                 LblNomeFile.Text = ApriFile.FileName;
+            else
+                LblNomeFile.Text = "";
         }
 
         /// <summary>
@@ -106,19 +108,25 @@ namespace BostonUpdater
                 }
                 if (files.Length > 1)
                 {
-                    FrmScegliFile frm = new FrmScegliFile();
-                    foreach (string SingolaStringa in files)
+                    using (FrmScegliFile frm = new FrmScegliFile())
                     {
-                        frm.ListaFiles.Items.Add(SingolaStringa);
+                        foreach (string SingolaStringa in files)
+                        {
+                            frm.ListaFiles.Items.Add(SingolaStringa);
+                        }
+                        if (frm.ShowDialog() != DialogResult.OK)
+                            return;
+                        if (BostonProtocol.ReadHexFile((string)frm.ListaFiles.SelectedItem) == 1)
+                            LblNomeFile.Text = ApriFile.FileName;
+                        else
+                            return;
                     }
-                    if (frm.ShowDialog() != DialogResult.OK)
-                        return;
-                    if (BostonProtocol.ReadHexFile((string)frm.ListaFiles.SelectedItem) == 1)
-                        LblNomeFile.Text = ApriFile.FileName;
                 }
                 else
                     if (BostonProtocol.ReadHexFile(files[0]) == 1)
                         LblNomeFile.Text = ApriFile.FileName;
+                    else
+                        return;
             }
             else if (LblNomeFile.Text == "")
             {

@@ -17,7 +17,10 @@ namespace BostonUpdater.Tests
             return Path.Combine(Environment.GetEnvironmentVariable("BOSTON_DIR"), nome);
         }
 
-        /// <summary>Runs azione, closing every message box it shows as a user would; returns how many.</summary>
+        /// <summary>
+        /// Runs azione, closing every message box it shows as a user would and opening the file a file
+        /// dialog was given; returns how many message boxes.
+        /// </summary>
         public static int RispondiMessaggi(Action azione)
         {
             int chiusi = 0;
@@ -31,6 +34,8 @@ namespace BostonUpdater.Tests
                             f.Close();
                             chiusi++;
                         }
+                        else if (f.GetType().Name == "DialogForm")
+                            f.AcceptButton.PerformClick();
                 };
                 timer.Start();
                 azione();

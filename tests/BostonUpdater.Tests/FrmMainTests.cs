@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
-using OBDAVIO;
 using Xunit;
 
 namespace BostonUpdater.Tests
@@ -33,14 +32,36 @@ namespace BostonUpdater.Tests
         public void StartUpdate_SenzaFileAvvisa_ConFileScaricaLaFlash()
         {
             File.Delete(Aiuto.FileBoston("flash.bin"));
+            string errato = Aiuto.ScriviHex(Aiuto.Record(0, 0, 1).Substring(1)); // no ':'
             using (FrmMain frm = ApriFinestra())
             {
-                Assert.Equal(1, Aiuto.RispondiMessaggi(frm.BtnStartUpdate.PerformClick));
+                // Without Load file, a .hex in the program's folder that does not read starts nothing.
+                string nelProgramma = Path.Combine(Application.StartupPath, Path.GetFileName(errato));
+                File.Copy(errato, nelProgramma);
+                try
+                {
+                    frm.BtnLoadFile.Visible = false;
+                    Assert.Equal(1, Aiuto.RispondiMessaggi(frm.BtnStartUpdate.PerformClick));
+                    Assert.True(frm.BtnStartUpdate.Enabled);
+                }
+                finally
+                {
+                    File.Delete(nelProgramma);
+                    frm.BtnLoadFile.Visible = true;
+                }
+
+                // A file that does not read clears the one loaded before it: "No file loaded".
+                string hex = Aiuto.HexDiProva();
+                frm.ApriFile.FileName = hex;
+                Aiuto.RispondiMessaggi(frm.BtnLoadFile.PerformClick);
+                frm.ApriFile.FileName = errato;
+                Assert.Equal(2, Aiuto.RispondiMessaggi(() => { frm.BtnLoadFile.PerformClick(); frm.BtnStartUpdate.PerformClick(); }));
+                Assert.Equal("", frm.LblNomeFile.Text);
                 Assert.False(File.Exists(Aiuto.FileBoston("flash.bin")));
 
-                string hex = Aiuto.HexDiProva();
-                Assert.Equal(1, BostonProtocol.ReadHexFile(hex));
-                frm.LblNomeFile.Text = hex;
+                frm.ApriFile.FileName = hex;
+                Aiuto.RispondiMessaggi(frm.BtnLoadFile.PerformClick);
+                Assert.Equal(hex, frm.LblNomeFile.Text);
                 frm.BtnStartUpdate.PerformClick();
                 Assert.False(frm.BtnStartUpdate.Enabled);
                 Assert.True(Aiuto.Attendi(() => frm.BtnStartUpdate.Enabled));
