@@ -164,7 +164,7 @@ namespace BostonUpdater
             // other answers retry at once. Five attempts without 80 leave retry at 5.
             for (retry = 0; retry < 5; retry++)
             {
-                StatoLabel.Text = "Asking run mode...";
+                Invoke((MethodInvoker)delegate { StatoLabel.Text = "Asking run mode..."; });
                 if ((i = boston.DGAskRunMode(ComPort, 99)) < 0)
                     Thread.Sleep(1000);
                 else if (i == 80 /*NORUN*/)
@@ -178,7 +178,7 @@ namespace BostonUpdater
 
             bgw.ReportProgress(0);
 
-            StatoLabel.Text = "Flash downloading...";
+            Invoke((MethodInvoker)delegate { StatoLabel.Text = "Flash downloading..."; });
 
             int byte_number;
 
