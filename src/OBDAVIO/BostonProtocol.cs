@@ -46,7 +46,6 @@ namespace OBDAVIO
 			int len,i;
 			int NBytes=0;
 			int NLinee=0;
-			int tlen=0;
 			uint offset;
 			uint iep=0;
 
@@ -102,7 +101,7 @@ namespace OBDAVIO
 
 				// Two's complement of the byte sum, so only the low 8 bits are compared. Example:
 				// bytes summing to 0x1F3 give 0x0D.
-				NBytes=(~(int)NBytes+1);
+				NBytes=(~NBytes+1);
 
 				if((byte)NBytes!=Hex2Byte(linea.Substring(i,2)))
 				{
@@ -114,9 +113,9 @@ namespace OBDAVIO
 				NBytes=Hex2Byte(linea.Substring(1,2));
 				offset=Hex2Word(linea.Substring(3,4));
 
-				switch((char)Hex2Byte(linea.Substring(7,2)))
+				switch(Hex2Byte(linea.Substring(7,2)))
 				{
-					case (char)0x00: //DATA
+					case 0x00: //DATA
 						// A data record of length zero ends parsing just like an EOF record.
 						if(NBytes==0)
 							goto FINE;
@@ -131,27 +130,26 @@ namespace OBDAVIO
 						for(i=0;i<NBytes;i++)
 							FlashBuffer[(offset+iep)+i]=Hex2Byte(linea.Substring(9+i*2,2));
 					
-						tlen+=NBytes;
 						break;
 
-					case (char)0x01: //EOF
+					case 0x01: //EOF
 						goto FINE;
 					
-					case (char)0x02: //ESEGMENT ADDRESS,continue
+					case 0x02: //ESEGMENT ADDRESS,continue
 						// The segment value is shifted left by 4. For example, 0x1000 gives base
 						// 0x10000 for later data records.
 						iep=(Hex2Word(linea.Substring(9,4))<<4);
 						break;
 
-					case (char)0x03: //START SEGMENT ADDRESS, ignorato
+					case 0x03: //START SEGMENT ADDRESS, ignorato
 						break;
 				
-					case (char)0x04: //EXTENDED LINEAR ADDRESS
+					case 0x04: //EXTENDED LINEAR ADDRESS
 						MessageBox.Show("Unsupported Extended linear address record !!!","CRITICAL",MessageBoxButtons.OK,MessageBoxIcon.Error);
 						hex.Close();
 						return 0;
 
-					case (char)0x05: //START LINEAR ADDRESS
+					case 0x05: //START LINEAR ADDRESS
 						MessageBox.Show("Unsupported Start linear address record !!!","CRITICAL",MessageBoxButtons.OK,MessageBoxIcon.Error);
 						hex.Close();
 						return 0;
@@ -266,7 +264,7 @@ namespace OBDAVIO
 			
 			// Frame layout: 0xFF sync, destination, length, payload, then the XOR of destination,
 			// length and every payload byte.
-			SendBuf[pos++]=(byte)0xFF;
+			SendBuf[pos++]=0xFF;
 			SendBuf[pos++]=to;
 			SendBuf[pos++]=(byte)len;
 			byte ccsum=(byte)(to^len);
