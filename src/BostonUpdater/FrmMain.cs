@@ -16,7 +16,7 @@ namespace BostonUpdater
 
         private void FrmMain_Load(object sender, EventArgs e)
         {
-            this.Text = this.Text + " - V" + Application.ProductVersion.ToString();
+            this.Text = this.Text + " - V" + Application.ProductVersion;
 
             // Index 0 of the argument list is the program itself, so one extra argument shows
             // manual file loading.
@@ -146,7 +146,7 @@ namespace BostonUpdater
             StatoProgresso.Visible = true;
             // The bar runs from 0 to 0x40000 (262144). The last page reported is 0x3DF00, so it
             // stops just short of full.
-            StatoProgresso.Maximum = 0x40000; // max ram program
+            StatoProgresso.Maximum = BostonProtocol.FLASHSIZE;
 
             StatoLabel.Text = "Downloading...";
             Worker.RunWorkerAsync();
@@ -160,14 +160,14 @@ namespace BostonUpdater
 
             int retry = 0;
 
-            // Only an answer of 80 ends the loop early. Negative answers wait one second, and
-            // other answers retry at once. Five attempts without 80 leave retry at 5.
+            // Only an answer of program mode ends the loop early. Negative answers wait one
+            // second, and other answers retry at once. Five attempts without it leave retry at 5.
             for (retry = 0; retry < 5; retry++)
             {
                 Invoke((MethodInvoker)delegate { StatoLabel.Text = "Asking run mode..."; });
                 if ((i = boston.DGAskRunMode(ComPort, 99)) < 0)
                     Thread.Sleep(1000);
-                else if (i == 80 /*NORUN*/)
+                else if (i == BostonProtocol.DG_MODE_PROGRAM)
                     break;
             }
             if (retry >= 5)
