@@ -432,12 +432,9 @@ namespace OBDAVIO
 			Buf[0]=DG_SET_PROGRAM_MODE;
 			Buf[1]=(byte)mode;
 
-			int r;
 			int len=2;
 
-			r=Selecting(port,dst,Buf,ref len,Buf.GetUpperBound(0));
-
-			return r;
+			return Selecting(port,dst,Buf,ref len,Buf.GetUpperBound(0));
 		}
 		
 		public int DGWriteFlashPage(SerialPort port,byte dst,uint address)
@@ -454,12 +451,9 @@ namespace OBDAVIO
 			address>>=8;
 			Buf[4]=(byte)((address)&0xff);
 	
-			int r;
 			int len=5;
 
-			r=Selecting(port,dst,Buf,ref len,10);
-
-            return r;
+			return Selecting(port,dst,Buf,ref len,10);
 		}
 
 		public int DGEraseFlashPage(SerialPort port,byte dst,uint address)
@@ -475,17 +469,15 @@ namespace OBDAVIO
 			address>>=8;
 			Buf[4]=(byte)((address)&0xff);
 	
-			int r,len=5;
+			int len=5;
 
-			r=Selecting(port,dst,Buf,ref len,10);
-
-            return r;
+			return Selecting(port,dst,Buf,ref len,10);
 		}
 		
 		public int SetMatricola(SerialPort port,byte address,uint matri,string modello)
 		{
 			byte[] Buf = new byte[30];
-			int r,n;
+			int len,n;
 
 			Buf[0]=0x4D;
 			Buf[1]=(byte)((matri)&0xff);
@@ -501,9 +493,9 @@ namespace OBDAVIO
 					Buf[n+5]=0xff;
 			}
 
-			r=21;
+			len=21;
 
-			return Selecting(port,address,Buf,ref r,30);
+			return Selecting(port,address,Buf,ref len,30);
 		}
 
 		public int DGWriteFlashBuffer(SerialPort port,byte dst,uint address,byte[] buffer,int offset,int sz)
@@ -523,12 +515,9 @@ namespace OBDAVIO
 			for(i=0;i<sz;i++)
 				Buf[i+5]=buffer[i+offset];
 
-			int r;
 			int len=sz+5;
 		
-			r=Selecting(port,dst,Buf,ref len,10);
-
-			return r;
+			return Selecting(port,dst,Buf,ref len,10);
 		}
 
 		public int DGUpdate(SerialPort port,uint address,Label StatoLabel,ToolStripProgressBar progress)
