@@ -47,7 +47,7 @@ namespace OBDAVIO
 			int NBytes=0;
 			int NLinee=0;
 			uint offset;
-			uint iep=0;
+			uint baseSegmento=0;
 
 			if(!File.Exists(nome))
 			{
@@ -121,14 +121,14 @@ namespace OBDAVIO
 							goto FINE;
 						// The 16-bit offset plus the segment base must fit. Offsets are bytes, so
 						// base 0x3000 (value 0x30000) plus offset 0xFFF0 lands at 0x3FFF0.
-						if((offset+iep)+NBytes>=FLASHSIZE)
+						if((offset+baseSegmento)+NBytes>=FLASHSIZE)
 						{
 							MessageBox.Show("UBuffer overflow !","CRITICAL",MessageBoxButtons.OK,MessageBoxIcon.Error);
 							hex.Close();
 							return 0;
 						}
 						for(i=0;i<NBytes;i++)
-							FlashBuffer[(offset+iep)+i]=Hex2Byte(linea.Substring(9+i*2,2));
+							FlashBuffer[(offset+baseSegmento)+i]=Hex2Byte(linea.Substring(9+i*2,2));
 					
 						break;
 
@@ -138,7 +138,7 @@ namespace OBDAVIO
 					case 0x02: //ESEGMENT ADDRESS,continue
 						// The segment value is shifted left by 4. For example, 0x1000 gives base
 						// 0x10000 for later data records.
-						iep=(Hex2Word(linea.Substring(9,4))<<4);
+						baseSegmento=(Hex2Word(linea.Substring(9,4))<<4);
 						break;
 
 					case 0x03: //START SEGMENT ADDRESS, ignorato
